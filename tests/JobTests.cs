@@ -116,7 +116,7 @@ public class JobTests
         Put("Red", 2, -4);
         var above = Put("Blue", 2, -4, 1);
         Put("Red", 6, -4);
-        Press(1.5f, "left");
+        Press(1.1f, "left");
         Assert.Equal(9, Game.score);
         Assert.Contains(Engine.Objects, o => o.GetComponent<DestroyBoxAnimation>() != null);
         Engine.Run(1.5f);
