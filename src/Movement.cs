@@ -144,8 +144,6 @@ public class Movement : MonoBehaviour
                 !Physics.Raycast(transform.position, topDirection, out hit, 2) && !_movement)
             {
                 _rb.isKinematic = true;
-                _movementIEnumerator = MovementIEnumerator();
-                StartCoroutine(_movementIEnumerator);
                 return true;
             }
         }
