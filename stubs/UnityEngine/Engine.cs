@@ -40,7 +40,7 @@ namespace UnityEngine
 
     public static class Engine
     {
-        public const float FrameTime = 0.02f;
+        internal const float FrameTime = 0.02f;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<GameObject> destroyQueue = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();

@@ -29,9 +29,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
 
-        public void Play() => isPlaying = enabled;
+        // Nothing is heard here.
+        public void Play()
+        {
+        }
     }
 
     /// <summary>A blank placeholder picture with a name.</summary>
@@ -42,9 +44,8 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        private static readonly Dictionary<string, int> Ints = new Dictionary<string, int>();
-
-        public static int GetInt(string key) => Ints.GetValueOrDefault(key);
+        // Nothing here sets a key, so every key reads as never set.
+        public static int GetInt(string key) => 0;
     }
 }
 
