@@ -97,8 +97,9 @@ namespace UnityEngine
                 if (own != null && own.enabled && !own.isTrigger)
                 {
                     var box = own.Bounds;
-                    var floor = solid.Where(c => c != own && Footprints(c.Bounds, box) && c.Bounds.max.y <= box.min.y + Epsilon)
-                        .Select(c => c.Bounds.max.y).DefaultIfEmpty(float.NegativeInfinity).Max();
+                    var floor = solid.Where(c => c != own).Select(c => c.Bounds)
+                        .Where(b => Footprints(b, box) && b.max.y <= box.min.y + Epsilon)
+                        .Select(b => b.max.y).DefaultIfEmpty(float.NegativeInfinity).Max();
                     if (box.min.y + fall <= floor)
                     {
                         fall = floor - box.min.y;
