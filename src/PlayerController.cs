@@ -72,6 +72,8 @@ public class PlayerController : MonoBehaviour
             IEnumerator c = SuperPowerMovement(direction);
             StartCoroutine(c);
         }
+
+        _movement = true;
     }
 
 
@@ -248,6 +250,7 @@ public class PlayerController : MonoBehaviour
         if (!_movement)
         {
             _jumpAndMove = false;
+            _movement = true;
             jump = true;
             rb.isKinematic = true;
             IEnumerator c = OrderJumpPlayerEnumerator();

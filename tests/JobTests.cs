@@ -74,6 +74,9 @@ public class JobTests
         Press(1.5f, "left");
         AssertAt(Player.gameObject, 2, -0.05f, -4);
         Assert.Equal(-1, Player.transform.forward.x, 3);
+        Press(1.5f, "left", "up");
+        AssertAt(Player.gameObject, 0, -0.05f, -4);
+        Assert.Equal(-1, Player.transform.forward.x, 3);
     }
 
     [Fact]
