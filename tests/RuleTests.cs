@@ -124,6 +124,7 @@ public class RuleTests
         AssertAt(near, 4, 1, 0);
         AssertAt(far, 4, 1, 2);
         Assert.Equal(0, Count(4, -2));
+        Assert.Equal(1, Count(4, 0));
         Assert.Equal(1, Count(4, 2));
     }
 
