@@ -110,7 +110,8 @@ public class GameController : MonoBehaviour
         yield return new WaitForEndOfFrame();
         GameObject[] cells = GameObject.FindGameObjectsWithTag("Cell");
         List<GameObject> freeCell = new List<GameObject>();
-        for (int i = 0; i < Random.Range(20, 40); i++)
+        int numberBoxes = Random.Range(20, 40);
+        for (int i = 0; i < numberBoxes; i++)
         {
             freeCell = new List<GameObject>();
             foreach (GameObject c in cells)

@@ -21,7 +21,7 @@ public class JobTests
     [Fact]
     public void GameStartSpawnsCratesOnCountedCellsThenThePlayerOnTop()
     {
-        Play(seed: 7);
+        Play(seed: 4);
         Engine.Run(1);
         Assert.Equal(0, Game.score);
         Assert.InRange(Items().Length, 20, 39);
