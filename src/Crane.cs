@@ -29,6 +29,11 @@ public class Crane : MonoBehaviour
             }
         }
 
+        if (freeCell.Count == 0)
+        {
+            freeCell.AddRange(_cells);
+        }
+
         cell = freeCell[Random.Range(0, freeCell.Count)];
         Vector3 boxSpawnPosition = new Vector3(transform.position.x, transform.position.y - 3, transform.position.z);
         _box = Instantiate(boxes[Random.Range(0, boxes.Length)], boxSpawnPosition, Quaternion.identity);
