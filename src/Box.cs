@@ -78,8 +78,8 @@ public class Box : MonoBehaviour
             tempList.AddRange(item.GetComponent<Box>().ScanBoxesList());
         }
         
-        GameObject _gameManager = GameObject.FindGameObjectWithTag("GameManager");
-        _gameManager.GetComponent<GameController>().DestroyBoxes(tempList);
+        GameObject gameManager = GameObject.FindGameObjectWithTag("GameManager");
+        gameManager.GetComponent<GameController>().DestroyBoxes(tempList);
     }
 
     private List<GameObject> ScanBoxesList()

@@ -56,7 +56,7 @@ public class Buster : MonoBehaviour
             gameObject.tag = "Untagged";
             GetComponent<BoxCollider>().enabled = false;
             GetComponent<Movement>().cell.GetComponent<Cell>().ReductionCountBox();
-            other.GetComponent<PlayerController>().TakeButser(gameObject);
+            other.GetComponent<PlayerController>().TakeBuster(gameObject);
             transform.parent = other.transform;
             transform.position = other.transform.position;
             // Zero scale hides it while it rides along on the player.

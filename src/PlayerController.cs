@@ -385,21 +385,21 @@ public class PlayerController : MonoBehaviour
 
             GameObject forwardObjectDown = ThrowBeam(rayForwardDown);
             GameObject forwardObjectCenter = ThrowBeam(rayForwardCenter);
-            GameObject forwadObjectUp = ThrowBeam(rayForwardUp);
+            GameObject forwardObjectUp = ThrowBeam(rayForwardUp);
 
-            if (forwardObjectDown == null && forwardObjectCenter == null && forwadObjectUp == null)
+            if (forwardObjectDown == null && forwardObjectCenter == null && forwardObjectUp == null)
             {
                 _animator.SetBool("Jump_b", true);
                 jump = true;
                 moveTime = 0.75f;
                 _coroutineTime = 0;
                 Vector3 startJumpPosition = transform.position;
-                Vector3 endJumpPostion = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z) +
+                Vector3 endJumpPosition = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z) +
                                          transform.forward * 2f;
                 do
                 {
                     _coroutineTime += Time.deltaTime;
-                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                     yield return new WaitForEndOfFrame();
                 } while (_coroutineTime < moveTime);
 
@@ -413,11 +413,11 @@ public class PlayerController : MonoBehaviour
                 moveTime = 0.75f;
                 _coroutineTime = 0;
                 Vector3 startJumpPosition = transform.position;
-                Vector3 endJumpPostion = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z);
+                Vector3 endJumpPosition = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z);
                 do
                 {
                     _coroutineTime += Time.deltaTime;
-                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                     yield return new WaitForEndOfFrame();
                 } while (_coroutineTime < moveTime);
 
@@ -433,28 +433,28 @@ public class PlayerController : MonoBehaviour
 
                 forwardObjectDown = ThrowBeam(rayForwardDown);
                 forwardObjectCenter = ThrowBeam(rayForwardCenter);
-                forwadObjectUp = ThrowBeam(rayForwardUp);
+                forwardObjectUp = ThrowBeam(rayForwardUp);
 
-                if (forwardObjectDown == null && forwardObjectCenter == null && forwadObjectUp == null)
+                if (forwardObjectDown == null && forwardObjectCenter == null && forwardObjectUp == null)
                 {
                     _animator.SetBool("Walking_b", true);
                     moveTime = 0.75f;
                     _coroutineTime = 0;
                     startJumpPosition = transform.position;
-                    endJumpPostion = transform.position + transform.forward * 2f;
+                    endJumpPosition = transform.position + transform.forward * 2f;
                     do
                     {
                         _coroutineTime += Time.deltaTime;
-                        transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                        transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                         yield return new WaitForEndOfFrame();
                     } while (_coroutineTime < moveTime);
                     _animator.SetBool("Walking_b", false);
                 }
-                else if (forwardObjectDown != null && forwardObjectCenter != null && forwadObjectUp != null)
+                else if (forwardObjectDown != null && forwardObjectCenter != null && forwardObjectUp != null)
                 {
                     yield return null;
                 }
-                else if (forwardObjectDown != null && forwardObjectCenter != null && forwadObjectUp == null)
+                else if (forwardObjectDown != null && forwardObjectCenter != null && forwardObjectUp == null)
                 {
                     if (forwardObjectCenter.GetComponent<Movement>())
                     {
@@ -500,21 +500,21 @@ public class PlayerController : MonoBehaviour
 
             GameObject forwardObjectDown = ThrowBeam(rayForwardDown);
             GameObject forwardObjectCenter = ThrowBeam(rayForwardCenter);
-            GameObject forwadObjectUp = ThrowBeam(rayForwardUp);
+            GameObject forwardObjectUp = ThrowBeam(rayForwardUp);
 
-            if (forwardObjectDown == null && forwardObjectCenter == null && forwadObjectUp == null)
+            if (forwardObjectDown == null && forwardObjectCenter == null && forwardObjectUp == null)
             {
                 _animator.SetBool("Jump_b", true);
                 jump = true;
                 moveTime = 1.5f;
                 _coroutineTime = 0;
                 Vector3 startJumpPosition = transform.position;
-                Vector3 endJumpPostion = new Vector3(transform.position.x, transform.position.y + 4f, transform.position.z) +
+                Vector3 endJumpPosition = new Vector3(transform.position.x, transform.position.y + 4f, transform.position.z) +
                                          transform.forward * 2f;
                 do
                 {
                     _coroutineTime += Time.deltaTime;
-                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                     yield return new WaitForEndOfFrame();
                 } while (_coroutineTime < moveTime);
 
@@ -528,11 +528,11 @@ public class PlayerController : MonoBehaviour
                 moveTime = 1.5f;
                 _coroutineTime = 0;
                 Vector3 startJumpPosition = transform.position;
-                Vector3 endJumpPostion = new Vector3(transform.position.x, transform.position.y + 4f, transform.position.z);
+                Vector3 endJumpPosition = new Vector3(transform.position.x, transform.position.y + 4f, transform.position.z);
                 do
                 {
                     _coroutineTime += Time.deltaTime;
-                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                    transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                     yield return new WaitForEndOfFrame();
                 } while (_coroutineTime < moveTime);
 
@@ -548,28 +548,28 @@ public class PlayerController : MonoBehaviour
 
                 forwardObjectDown = ThrowBeam(rayForwardDown);
                 forwardObjectCenter = ThrowBeam(rayForwardCenter);
-                forwadObjectUp = ThrowBeam(rayForwardUp);
+                forwardObjectUp = ThrowBeam(rayForwardUp);
 
-                if (forwardObjectDown == null && forwardObjectCenter == null && forwadObjectUp == null)
+                if (forwardObjectDown == null && forwardObjectCenter == null && forwardObjectUp == null)
                 {
                     _animator.SetBool("Walking_b", true);
                     moveTime = 0.75f;
                     _coroutineTime = 0;
                     startJumpPosition = transform.position;
-                    endJumpPostion = transform.position + transform.forward * 2f;
+                    endJumpPosition = transform.position + transform.forward * 2f;
                     do
                     {
                         _coroutineTime += Time.deltaTime;
-                        transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                        transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                         yield return new WaitForEndOfFrame();
                     } while (_coroutineTime < moveTime);
                     _animator.SetBool("Walking_b", false);
                 }
-                else if (forwardObjectDown != null && forwardObjectCenter != null && forwadObjectUp != null)
+                else if (forwardObjectDown != null && forwardObjectCenter != null && forwardObjectUp != null)
                 {
                     yield return null;
                 }
-                else if (forwardObjectDown != null && forwardObjectCenter != null && forwadObjectUp == null)
+                else if (forwardObjectDown != null && forwardObjectCenter != null && forwardObjectUp == null)
                 {
                     if (forwardObjectCenter.GetComponent<Movement>())
                     {
@@ -620,12 +620,12 @@ public class PlayerController : MonoBehaviour
             moveTime = 0.75f;
             _coroutineTime = 0;
             Vector3 startJumpPosition = transform.position;
-            Vector3 endJumpPostion = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z) +
+            Vector3 endJumpPosition = new Vector3(transform.position.x, transform.position.y + 2f, transform.position.z) +
                                      transform.forward * 2f;
             do
             {
                 _coroutineTime += Time.deltaTime;
-                transform.position = Vector3.Lerp(startJumpPosition, endJumpPostion, (_coroutineTime / moveTime));
+                transform.position = Vector3.Lerp(startJumpPosition, endJumpPosition, (_coroutineTime / moveTime));
                 yield return new WaitForEndOfFrame();
             } while (_coroutineTime < moveTime);
 
@@ -708,9 +708,9 @@ public class PlayerController : MonoBehaviour
         _jumpAndMove = false;
     }
 
-    public void TakeButser(GameObject takebuster)
+    public void TakeBuster(GameObject takenBuster)
     {
-        buster = takebuster;
+        buster = takenBuster;
         gameManager.GetComponent<GameController>().BusterImage(buster.GetComponent<Buster>().busterName);
     }
 
