@@ -78,8 +78,7 @@ public class Box : MonoBehaviour
             tempList.AddRange(item.GetComponent<Box>().ScanBoxesList());
         }
         
-        GameObject gameManager = GameObject.FindGameObjectWithTag("GameManager");
-        gameManager.GetComponent<GameController>().DestroyBoxes(tempList);
+        GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameController>().DestroyBoxes(tempList);
     }
 
     private List<GameObject> ScanBoxesList()

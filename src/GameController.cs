@@ -169,7 +169,7 @@ public class GameController : MonoBehaviour
                 timeSpawnCrane -= 0.01f;
             }
 
-            GameObject crane = Instantiate(cranePrefab);
+            Instantiate(cranePrefab);
         }
     }
 
@@ -203,8 +203,7 @@ public class GameController : MonoBehaviour
         {
             foreach (GameObject box in checkedBoxes)
             {
-                IEnumerator destroyBox = box.GetComponent<Movement>().DestroyListIEnumerator(checkedBoxes.Count, gameObject);
-                StartCoroutine(destroyBox);
+                StartCoroutine(box.GetComponent<Movement>().DestroyListIEnumerator(checkedBoxes.Count, gameObject));
             }
         }
     }

@@ -28,8 +28,7 @@ public class Movement : MonoBehaviour
     private void Start()
     {
         _rb = GetComponent<Rigidbody>();
-        var checkIEnumerator = CheckOfMovement();
-        StartCoroutine(checkIEnumerator);
+        StartCoroutine(CheckOfMovement());
     }
 
     private void Update()
@@ -43,8 +42,7 @@ public class Movement : MonoBehaviour
 
     private IEnumerator CheckOfMovement()
     {
-        var checkIEnumerator = Check();
-        StartCoroutine(checkIEnumerator);
+        StartCoroutine(Check());
         yield break;
     }
 
@@ -99,8 +97,7 @@ public class Movement : MonoBehaviour
             } while (coroutineTime < moveTime);
 
             _rb.isKinematic = false;
-            var checkIEnumerator = CheckOfMovement();
-            StartCoroutine(checkIEnumerator);
+            StartCoroutine(CheckOfMovement());
         }
     }
 
@@ -138,7 +135,7 @@ public class Movement : MonoBehaviour
         endMovePosition = EndMovePosition(directionEnum);
         if (!Physics.Raycast(transform.position, transform.up, out RaycastHit hit, 2))
         {
-            var bottomDirection = new Vector3(_checkDirection.x, _checkDirection.y, _checkDirection.z);
+            var bottomDirection = _checkDirection;
             var topDirection = new Vector3(_checkDirection.x, _checkDirection.y + 0.9f, _checkDirection.z);
             if (!Physics.Raycast(transform.position, bottomDirection, out hit, 2) &&
                 !Physics.Raycast(transform.position, topDirection, out hit, 2) && !_movement)
@@ -154,7 +151,7 @@ public class Movement : MonoBehaviour
     private bool CheckSuperPowerPlayerForward(DirectionEnum directionEnum)
     {
         endMovePosition = EndMovePosition(directionEnum);
-        var bottomDirection = new Vector3(_checkDirection.x, _checkDirection.y, _checkDirection.z);
+        var bottomDirection = _checkDirection;
         var topDirection = new Vector3(_checkDirection.x, _checkDirection.y + 0.9f, _checkDirection.z);
         if (!Physics.Raycast(transform.position, bottomDirection, out RaycastHit hit, 2) &&
             !Physics.Raycast(transform.position, topDirection, out hit, 2) && !_movement)
@@ -216,17 +213,15 @@ public class Movement : MonoBehaviour
     public IEnumerator DestroyListIEnumerator(int count, GameObject gameManager)
     {
         gameManager.GetComponent<GameController>().score += count;
-        IEnumerator destroyBox = DestroyBox();
-        StartCoroutine(destroyBox);
+        StartCoroutine(DestroyBox());
         yield return null;
     }
 
     private IEnumerator DestroyBox()
     {
-        IEnumerator objectUpMovement = ObjectUpMovement();
-        yield return StartCoroutine(objectUpMovement);
+        yield return StartCoroutine(ObjectUpMovement());
         cell.GetComponent<Cell>().ReductionCountBox();
-        GameObject gameobjectAnim = Instantiate(destroyAnimation, transform.position,
+        Instantiate(destroyAnimation, transform.position,
             Quaternion.Euler(new Vector3(50, -45, 0)));
         Destroy(gameObject);
     }
@@ -238,9 +233,7 @@ public class Movement : MonoBehaviour
         {
             try
             {
-                GameObject upRaycastHitObject = hitObject.collider.gameObject;
-                IEnumerator continueUpMovementIEnumerator = ContinueUpMovementIEnumerator(upRaycastHitObject);
-                StartCoroutine(continueUpMovementIEnumerator);
+                StartCoroutine(ContinueUpMovementIEnumerator(hitObject.collider.gameObject));
             }
             catch
             {

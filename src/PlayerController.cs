@@ -50,27 +50,23 @@ public class PlayerController : MonoBehaviour
             if (!_movement && !superPower)
             {
                 rb.isKinematic = true;
-                IEnumerator c = JumpAndMovement(direction);
-                StartCoroutine(c);
+                StartCoroutine(JumpAndMovement(direction));
             }
             else if (!_movement && superPower)
             {
                 rb.isKinematic = true;
-                IEnumerator c = JumpAndMovementSuperPower(direction);
-                StartCoroutine(c);
+                StartCoroutine(JumpAndMovementSuperPower(direction));
             }
         }
         else if (!_movement && !superPower)
         {
             rb.isKinematic = true;
-            IEnumerator c = OrderOfActionEnumerator(direction);
-            StartCoroutine(c);
+            StartCoroutine(OrderOfActionEnumerator(direction));
         }
         else if (!_movement && superPower)
         {
             rb.isKinematic = true;
-            IEnumerator c = SuperPowerMovement(direction);
-            StartCoroutine(c);
+            StartCoroutine(SuperPowerMovement(direction));
         }
 
         _movement = true;
@@ -91,16 +87,14 @@ public class PlayerController : MonoBehaviour
                 !forwardGameObject.GetComponent<Buster>().CheckUp())
             {
                 forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                var movementPlayerEnumerator = MovementPlayerEnumerator();
-                yield return StartCoroutine(movementPlayerEnumerator);
+                yield return StartCoroutine(MovementPlayerEnumerator());
             }
             else
             {
                 Movement.DirectionEnum boxDirection = DirectionBox(direction);
                 if (forwardGameObject.GetComponent<Movement>().StartOrderMovement(boxDirection))
                 {
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
                 else
                 {
@@ -124,16 +118,14 @@ public class PlayerController : MonoBehaviour
                     !forwardGameObject.GetComponent<Buster>().CheckUp())
                 {
                     forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
                 else
                 {
                     Movement.DirectionEnum boxDirection = DirectionBox(direction);
                     if (forwardGameObject.GetComponent<Movement>().StartOrderMovement(boxDirection))
                     {
-                        var movementPlayerEnumerator = MovementPlayerEnumerator();
-                        yield return StartCoroutine(movementPlayerEnumerator);
+                        yield return StartCoroutine(MovementPlayerEnumerator());
                     }
                     else
                     {
@@ -153,16 +145,14 @@ public class PlayerController : MonoBehaviour
                         !forwardGameObject.GetComponent<Buster>().CheckUp())
                     {
                         forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                        var movementPlayerEnumerator = MovementPlayerEnumerator();
-                        yield return StartCoroutine(movementPlayerEnumerator);
+                        yield return StartCoroutine(MovementPlayerEnumerator());
                     }
                     else
                     {
                         Movement.DirectionEnum boxDirection = DirectionBox(direction);
                         if (forwardGameObject.GetComponent<Movement>().StartOrderMovement(boxDirection))
                         {
-                            var movementPlayerEnumerator = MovementPlayerEnumerator();
-                            yield return StartCoroutine(movementPlayerEnumerator);
+                            yield return StartCoroutine(MovementPlayerEnumerator());
                         }
                         else
                         {
@@ -172,8 +162,7 @@ public class PlayerController : MonoBehaviour
                 }
                 else
                 {
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
             }
         }
@@ -191,10 +180,7 @@ public class PlayerController : MonoBehaviour
         RaycastHit hit;
         Vector3 forwardRay = transform.forward * 2f;
 
-        GameObject forwardGameObject =
-            Physics.Raycast(rayStartPosition, forwardRay, out hit, 2f) ? hit.collider.gameObject : null;
-
-        return forwardGameObject;
+        return Physics.Raycast(rayStartPosition, forwardRay, out hit, 2f) ? hit.collider.gameObject : null;
     }
 
     private IEnumerator MovementPlayerEnumerator()
@@ -253,15 +239,13 @@ public class PlayerController : MonoBehaviour
             _movement = true;
             jump = true;
             rb.isKinematic = true;
-            IEnumerator c = OrderJumpPlayerEnumerator();
-            StartCoroutine(c);
+            StartCoroutine(OrderJumpPlayerEnumerator());
         }
     }
 
     private IEnumerator OrderJumpPlayerEnumerator()
     {
-        var jumpPlayerEnumerator = JumpPlayerEnumerator();
-        yield return StartCoroutine(jumpPlayerEnumerator);
+        yield return StartCoroutine(JumpPlayerEnumerator());
         rb.isKinematic = false;
         jump = false;
     }
@@ -309,16 +293,14 @@ public class PlayerController : MonoBehaviour
                 !forwardGameObject.GetComponent<Buster>().CheckUp())
             {
                 forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                var movementPlayerEnumerator = MovementPlayerEnumerator();
-                yield return StartCoroutine(movementPlayerEnumerator);
+                yield return StartCoroutine(MovementPlayerEnumerator());
             }
             else
             {
                 Movement.DirectionEnum boxDirection = DirectionBox(direction);
                 if (forwardGameObject.GetComponent<Movement>().StartOrderSuperPowerPlayerMovement(boxDirection))
                 {
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
                 else
                 {
@@ -342,16 +324,14 @@ public class PlayerController : MonoBehaviour
                     !forwardGameObject.GetComponent<Buster>().CheckUp())
                 {
                     forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
                 else
                 {
                     Movement.DirectionEnum boxDirection = DirectionBox(direction);
                     if (forwardGameObject.GetComponent<Movement>().StartOrderSuperPowerPlayerMovement(boxDirection))
                     {
-                        var movementPlayerEnumerator = MovementPlayerEnumerator();
-                        yield return StartCoroutine(movementPlayerEnumerator);
+                        yield return StartCoroutine(MovementPlayerEnumerator());
                     }
                     else
                     {
@@ -361,8 +341,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                var movementPlayerEnumerator = MovementPlayerEnumerator();
-                yield return StartCoroutine(movementPlayerEnumerator);
+                yield return StartCoroutine(MovementPlayerEnumerator());
             }
         }
 
@@ -463,16 +442,14 @@ public class PlayerController : MonoBehaviour
                             !forwardObjectCenter.GetComponent<Buster>().CheckUp())
                         {
                             forwardObjectCenter.GetComponent<BoxCollider>().isTrigger = true;
-                            var movementPlayerEnumerator = MovementPlayerEnumerator();
-                            yield return StartCoroutine(movementPlayerEnumerator);
+                            yield return StartCoroutine(MovementPlayerEnumerator());
                         }
                         else
                         {
                             Movement.DirectionEnum boxDirection = DirectionBox(direction);
                             if (forwardObjectCenter.GetComponent<Movement>().StartOrderMovement(boxDirection))
                             {
-                                var movementPlayerEnumerator = MovementPlayerEnumerator();
-                                yield return StartCoroutine(movementPlayerEnumerator);
+                                yield return StartCoroutine(MovementPlayerEnumerator());
                             }
                             else
                             {
@@ -578,16 +555,14 @@ public class PlayerController : MonoBehaviour
                             !forwardObjectCenter.GetComponent<Buster>().CheckUp())
                         {
                             forwardObjectCenter.GetComponent<BoxCollider>().isTrigger = true;
-                            var movementPlayerEnumerator = MovementPlayerEnumerator();
-                            yield return StartCoroutine(movementPlayerEnumerator);
+                            yield return StartCoroutine(MovementPlayerEnumerator());
                         }
                         else
                         {
                             Movement.DirectionEnum boxDirection = DirectionBox(direction);
                             if (forwardObjectCenter.GetComponent<Movement>().StartOrderMovement(boxDirection))
                             {
-                                var movementPlayerEnumerator = MovementPlayerEnumerator();
-                                yield return StartCoroutine(movementPlayerEnumerator);
+                                yield return StartCoroutine(MovementPlayerEnumerator());
                             }
                             else
                             {
@@ -634,8 +609,7 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            var jumpIEnumerator = JumpPlayerEnumerator();
-            yield return StartCoroutine(jumpIEnumerator);
+            yield return StartCoroutine(JumpPlayerEnumerator());
             rayStartPosition =
                 new Vector3(transform.position.x, transform.position.y + 0.1f, transform.position.z);
             forwardGameObject = ThrowBeam(rayStartPosition);
@@ -646,16 +620,14 @@ public class PlayerController : MonoBehaviour
                     !forwardGameObject.GetComponent<Buster>().CheckUp())
                 {
                     forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
                 else
                 {
                     Movement.DirectionEnum boxDirection = DirectionBox(direction);
                     if (forwardGameObject.GetComponent<Movement>().StartOrderSuperPowerPlayerMovement(boxDirection))
                     {
-                        var movementPlayerEnumerator = MovementPlayerEnumerator();
-                        yield return StartCoroutine(movementPlayerEnumerator);
+                        yield return StartCoroutine(MovementPlayerEnumerator());
                     }
                     else
                     {
@@ -679,16 +651,14 @@ public class PlayerController : MonoBehaviour
                         !forwardGameObject.GetComponent<Buster>().CheckUp())
                     {
                         forwardGameObject.GetComponent<BoxCollider>().isTrigger = true;
-                        var movementPlayerEnumerator = MovementPlayerEnumerator();
-                        yield return StartCoroutine(movementPlayerEnumerator);
+                        yield return StartCoroutine(MovementPlayerEnumerator());
                     }
                     else
                     {
                         Movement.DirectionEnum boxDirection = DirectionBox(direction);
                         if (forwardGameObject.GetComponent<Movement>().StartOrderSuperPowerPlayerMovement(boxDirection))
                         {
-                            var movementPlayerEnumerator = MovementPlayerEnumerator();
-                            yield return StartCoroutine(movementPlayerEnumerator);
+                            yield return StartCoroutine(MovementPlayerEnumerator());
                         }
                         else
                         {
@@ -698,8 +668,7 @@ public class PlayerController : MonoBehaviour
                 }
                 else
                 {
-                    var movementPlayerEnumerator = MovementPlayerEnumerator();
-                    yield return StartCoroutine(movementPlayerEnumerator);
+                    yield return StartCoroutine(MovementPlayerEnumerator());
                 }
             }
         }
